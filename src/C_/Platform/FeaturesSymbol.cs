@@ -1,0 +1,41 @@
+using System.Runtime.InteropServices;
+using UnityEngine;
+namespace Veldanix.Arcolib
+{
+	[StructLayout(LayoutKind.Sequential)]
+	public struct FeaturesSymbol : ISymbol
+	{
+	
+		// Imported methods
+		
+		[DllImport( "arco", CallingConvention = CallingConvention.Cdecl )]
+		private static extern void FeaturesSymbolCopyTo( ref FeaturesSymbol src, ref FeaturesSymbol dst );
+		
+		// Public methods
+		
+		public FeaturesSymbol Clone()
+		{
+			FeaturesSymbol result = new FeaturesSymbol();
+			FeaturesSymbolCopyTo( ref this, ref result );
+			return result;
+		}
+		
+		public uint id{ get{ return this._id; } }
+
+		private uint _id;
+
+		private TrackingState _trackingState;
+
+		public Vector2 center;
+
+		[MarshalAs( UnmanagedType.ByValArray, SizeConst = 4, ArraySubType = UnmanagedType.Struct )]
+		public Vector2[] corners;
+
+		private Matrix4x4 _transformMatrix;
+
+		public TrackingState trackingState{ get{ return this._trackingState; } }
+
+		public Matrix4x4 transformMatrix{ get{ return this._transformMatrix; } }
+
+	}
+}
