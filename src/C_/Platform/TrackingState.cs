@@ -1,0 +1,8 @@
+namespace Veldanix.Arcolib
+{
+	public enum TrackingState
+	{
+		NotTracked,
+		Tracked
+	}
+}
