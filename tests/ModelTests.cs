@@ -5,9 +5,13 @@ using UnityEngine;
 using Veldanix.Arcolib;
 using Xunit;
 
-public class ModelTests
+public class ModelTests : IDisposable
 {
-    static string TempFile(string name) { return Path.Combine(Path.GetTempPath(), Guid.NewGuid() + name); }
+    readonly string folder = Directory.CreateTempSubdirectory("arcolib-").FullName;
+
+    public void Dispose() { Directory.Delete(folder, true); }
+
+    string TempFile(string name) { return Path.Combine(folder, name); }
 
     [Fact]
     public void BarcodeIsDrawnAndSavedAsPng()

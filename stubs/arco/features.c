@@ -88,6 +88,7 @@ static void Detect(FeaturesModel *m, const unsigned char *data, int width, int h
 		for (int x = x0; x < x1; x++)
 			if (IsKeyPoint(strength, width, height, x, y, threshold))
 				m->points[m->header.count++] = (KeyPoint){ x, y };
+	m->points = realloc(m->points, sizeof(KeyPoint) * m->header.count + 1);
 	free(strength);
 	free(grey);
 }
