@@ -12,7 +12,7 @@ typedef struct { float x, y; } Vector2;
 
 enum { RGB_24, RGBA_32, BGR_24, BGRA_32 }; /* PixelsFormat */
 static const CaptureFormat formats[] = { { 320, 240 }, { 640, 480 }, { 1280, 720 } };
-#define FORMATS_COUNT 3
+#define FORMATS_COUNT (int)(sizeof formats / sizeof *formats)
 #define MIN_ZOOM 1.0f
 #define MAX_ZOOM 4.0f
 /* Supported modes, a bit a mode value: torch Off and On; focus, white balance and exposure Locked and Continuous. */
@@ -56,6 +56,11 @@ Camera *CameraCaptureCreateReference(void)
 
 void CameraCaptureDisposeReference(Camera *c) { free(c); }
 
+static long Distance(int format, uint32_t width, uint32_t height)
+{
+	return labs((long)formats[format].width - width) + labs((long)formats[format].height - height);
+}
+
 /* Takes the supported format nearest the preferred size. */
 int CameraCaptureOpen(Camera *c, uint32_t deviceIndex, uint32_t width, uint32_t height)
 {
@@ -63,8 +68,7 @@ int CameraCaptureOpen(Camera *c, uint32_t deviceIndex, uint32_t width, uint32_t 
 		return 0;
 	int best = 0;
 	for (int i = 1; i < FORMATS_COUNT; i++)
-		if (labs((long)formats[i].width - width) + labs((long)formats[i].height - height) <
-		    labs((long)formats[best].width - width) + labs((long)formats[best].height - height))
+		if (Distance(i, width, height) < Distance(best, width, height))
 			best = i;
 	c->width = formats[best].width;
 	c->height = formats[best].height;
