@@ -26,7 +26,7 @@ public class PicassoTests
     }
 
     [Fact]
-    public void CameraPermissionQuitsWhenRefusedAndClosesItsDialogWhenGranted()
+    public void CameraPermissionWaitsForTheAnswerThenQuitsWhenRefusedOrClosesItsDialogWhenGranted()
     {
         Launch(false);
         Player.Play(10);
@@ -34,7 +34,10 @@ public class PicassoTests
         Assert.Equal(3, Player.scene.Count);
 
         Launch(true);
-        Player.Play(10);
+        Player.Play(1);
+        Assert.False(Application.quitRequested);
+        Assert.Equal(3, Player.scene.Count);
+        Player.Play(9);
         Assert.False(Application.quitRequested);
         Assert.Equal(2, Player.scene.Count);
     }

@@ -1,5 +1,7 @@
-// Stand-in for Unity's Android player (the host): there is no Java side here; the camera permission
-// dialog is answered by the user's answer that the host sets.
+// Stand-in for Unity's Android player (the host): there is no Java side here, and the Java bridge, as Unity's,
+// works on Android alone; the permission dialog is answered, after the frame that shows it, by the user's answer
+// that the host sets.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -15,7 +17,10 @@ namespace UnityEngine
 
     public class AndroidJavaClass : AndroidJavaObject
     {
-        public AndroidJavaClass(string className) { }
+        public AndroidJavaClass(string className)
+        {
+            if (Application.platform != RuntimePlatform.Android) { throw new Exception("AndroidJavaClass " + className + ": no Java off Android"); }
+        }
     }
 }
 
@@ -31,9 +36,26 @@ namespace UnityEngine.Android
 
         public static bool HasUserAuthorizedPermission(string permission) { return granted.Contains(permission); }
 
-        public static void RequestUserPermission(string permission)
+        static readonly List<(string, PermissionCallbacks)> asked = new List<(string, PermissionCallbacks)>();
+
+        public static void RequestUserPermission(string permission, PermissionCallbacks callbacks) { asked.Add((permission, callbacks)); }
+
+        /// <summary>Host side: the user answers the dialogs shown so far.</summary>
+        internal static void Answer()
         {
-            if (userGrants) { granted.Add(permission); }
+            foreach ((string permission, PermissionCallbacks callbacks) in asked)
+            {
+                if (userGrants) { granted.Add(permission); }
+                else { callbacks.Denied(permission); }
+            }
+            asked.Clear();
         }
+    }
+
+    public class PermissionCallbacks
+    {
+        public event Action<string> PermissionDenied;
+
+        internal void Denied(string permission) { PermissionDenied?.Invoke(permission); }
     }
 }

@@ -80,8 +80,13 @@ namespace UnityEngine
         public byte[] bytes { get; }
     }
 
+    public enum RuntimePlatform { LinuxPlayer, Android }
+
     public static class Application
     {
+        /// <summary>Host side: the platform that the player runs on, this machine's unless set.</summary>
+        public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
+
         /// <summary>Host side: whether the app asked to quit.</summary>
         public static bool quitRequested;
 
@@ -90,7 +95,8 @@ namespace UnityEngine
 
     /// <summary>
     /// Host side: the player's part, that Unity does. It keeps the scene's GameObjects and plays them each frame,
-    /// until the frames are played or the app asks to quit: Start for the scripts not started yet, then Update, then OnGUI.
+    /// until the frames are played or the app asks to quit: Start for the scripts not started yet, then Update, then OnGUI,
+    /// then the user's answer to the permission dialogs shown.
     /// </summary>
     public static class Player
     {
@@ -107,6 +113,7 @@ namespace UnityEngine
                 }
                 foreach (MonoBehaviour behaviour in Behaviours()) { Send(behaviour, "Update"); }
                 foreach (MonoBehaviour behaviour in Behaviours()) { Send(behaviour, "OnGUI"); }
+                UnityEngine.Android.Permission.Answer();
             }
         }
 

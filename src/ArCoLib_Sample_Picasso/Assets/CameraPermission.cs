@@ -9,7 +9,9 @@ public class CameraPermission : MonoBehaviour
     {
         if (!Permission.HasUserAuthorizedPermission("android.permission.CAMERA"))
         {
-            Permission.RequestUserPermission("android.permission.CAMERA");
+            PermissionCallbacks callbacks = new PermissionCallbacks();
+            callbacks.PermissionDenied += permission => Application.Quit();
+            Permission.RequestUserPermission("android.permission.CAMERA", callbacks);
             dialog = new GameObject();
         }
     }
@@ -18,7 +20,10 @@ public class CameraPermission : MonoBehaviour
     {
         if (!Permission.HasUserAuthorizedPermission("android.permission.CAMERA"))
         {
-            Application.Quit();
+            if (dialog == null)
+            {
+                Application.Quit();
+            }
             return;
         }
         if (dialog != null)

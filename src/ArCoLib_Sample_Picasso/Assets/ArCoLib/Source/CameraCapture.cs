@@ -144,13 +144,16 @@ namespace Veldanix.Arcolib
         /// </summary>
         public CameraCapture()
         {
-            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-            AndroidJavaObject context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
+            if (Application.platform == RuntimePlatform.Android)
+            {
+                AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+                AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+                AndroidJavaObject context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
 
-            AndroidJavaClass helper = new AndroidJavaClass("arcolib.CameraCapture");
-            helper.CallStatic("setContext", context);
-            helper.CallStatic("setCurrentActivity", currentActivity);
+                AndroidJavaClass helper = new AndroidJavaClass("arcolib.CameraCapture");
+                helper.CallStatic("setContext", context);
+                helper.CallStatic("setCurrentActivity", currentActivity);
+            }
 
             _nativePtr = CameraCaptureCreateReference();
         }
