@@ -120,14 +120,7 @@ namespace Veldanix.Arcolib
 				if (image.format == TextureFormat.RGBA32 ||
 				    image.format == TextureFormat.RGB24)
 				{
-					int bpp = (int)image.format;
-					var ptr = image.GetRawTextureData();
-					FeaturesModelCreate2( _nativeDataModelPtr,
-					                           ptr,
-					                           image.width,
-					                           image.height,
-					                           bpp, ref regionOfInterest );
-					    
+					FeaturesModelCreate2( _nativeDataModelPtr, image.GetRawTextureData(), image.width, image.height, (int)image.format, ref regionOfInterest );
 				}
 				else{ throw new System.Exception(); }
 			}
@@ -150,7 +143,7 @@ namespace Veldanix.Arcolib
 					}
 				}
 			}
-			catch( System.Exception e )
+			catch
 			{ throw new System.InvalidOperationException("PlotKeyPoints has failed!"); }
 		}
 
