@@ -12,7 +12,7 @@ public class ModelRotator : MonoBehaviour
     void Update()
     {
         Vector3 eulerAngles = transform.eulerAngles;
-        eulerAngles.z += 1.0f * 1.0f;
+        eulerAngles.z += 1.0f;
         transform.eulerAngles = eulerAngles;
     }
 }
