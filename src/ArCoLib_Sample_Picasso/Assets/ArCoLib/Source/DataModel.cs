@@ -103,7 +103,7 @@ namespace Veldanix.Arcolib
     }
 
     /// <summary>
-    /// ArcoBarcodeModel abstracts a barcode in terms of the Architecture Library.
+    /// BarcodeModel abstracts a barcode in terms of the Architecture Library.
     /// </summary>
     public class BarcodeModel : DataModel
     {
@@ -144,7 +144,7 @@ namespace Veldanix.Arcolib
         /// <summary>
         /// Saves this barcode to the specified location. Extension must be .png.
         /// </summary>
-        /// <param name="filename">Fine name to write to.</param>
+        /// <param name="filename">File name to write to.</param>
         /// <returns>True if success.</returns>
         public bool Save(string filename)
         {
