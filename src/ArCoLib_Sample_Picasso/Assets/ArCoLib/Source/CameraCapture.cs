@@ -452,7 +452,7 @@ namespace Veldanix.Arcolib
 
         /// <summary>
         /// Gets or sets if horizontal flip of captured images is supported.
-        /// Note that flipping is not provided to textures being fed (readFrame(Texture2D texture))
+        /// Note that flipping is not provided to textures being fed (ReadFrame(Texture2D frame))
         /// as this functionality comes from Unity itself.
         /// </summary>
         public bool horizontalFlip
